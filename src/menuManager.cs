@@ -127,6 +127,12 @@ public partial class menuManager : MonoBehaviour
         }
     }
 
+    // join the match of a server list row; the client starts once the matchmaker lets it in
+    void JoinMatchRoom(UnityEngine.Networking.Types.NetworkID networkId)
+    {
+        NetworkManager.singleton.matchMaker.JoinMatch(networkId, string.Empty, string.Empty, string.Empty, 0, 0, NetworkManager.singleton.OnMatchJoined);
+    }
+
     // change menu (panel)
     public void SwitchToPanel(string name)
     {

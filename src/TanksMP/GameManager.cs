@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Networking;
 using System;
-using BrainCloud.JsonFx.Json;
 using LitJson;
 using SmartLocalization;
 using NorthWind;
