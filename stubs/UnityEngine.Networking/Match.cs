@@ -25,6 +25,7 @@ namespace UnityEngine.Networking.Match
         public string name;
         public int maxSize;
         public int currentSize;
+        internal int hostProcess;
     }
 
     public class NetworkMatch : MonoBehaviour
@@ -36,19 +37,26 @@ namespace UnityEngine.Networking.Match
 
         static string FilePath { get { return Path.Combine(Application.persistentDataPath, "matches.txt"); } }
 
-        // a line a match: id, name, players, size
+        // a line a match: id, name, players, size and the host's process; a match whose host has
+        // ended is gone
         static List<MatchInfoSnapshot> Read()
         {
             if (!File.Exists(FilePath)) return new List<MatchInfoSnapshot>();
             return File.ReadAllLines(FilePath).Select(l => l.Split('\t')).Select(f => new MatchInfoSnapshot
             {
-                networkId = (NetworkID)ulong.Parse(f[0]), name = f[1], currentSize = int.Parse(f[2]), maxSize = int.Parse(f[3])
-            }).ToList();
+                networkId = (NetworkID)ulong.Parse(f[0]), name = f[1], currentSize = int.Parse(f[2]), maxSize = int.Parse(f[3]), hostProcess = int.Parse(f[4])
+            }).Where(m => Running(m.hostProcess)).ToList();
+        }
+
+        static bool Running(int process)
+        {
+            try { return !System.Diagnostics.Process.GetProcessById(process).HasExited; }
+            catch (ArgumentException) { return false; }
         }
 
         static void Write(List<MatchInfoSnapshot> matches)
         {
-            File.WriteAllLines(FilePath, matches.Select(m => (ulong)m.networkId + "\t" + m.name + "\t" + m.currentSize + "\t" + m.maxSize));
+            File.WriteAllLines(FilePath, matches.Select(m => (ulong)m.networkId + "\t" + m.name + "\t" + m.currentSize + "\t" + m.maxSize + "\t" + m.hostProcess));
         }
 
         void Answer(Action answer) { answers.Add(answer); }
@@ -72,7 +80,7 @@ namespace UnityEngine.Networking.Match
 
         public void CreateMatch(string matchName, uint matchSize, bool matchAdvertise, string matchPassword, string publicClientAddress, string privateClientAddress, int eloScoreForMatch, int requestDomain, DataResponseDelegate<MatchInfo> callback)
         {
-            var match = new MatchInfoSnapshot { networkId = (NetworkID)(ulong)Random.Range(1, int.MaxValue), name = matchName, currentSize = 1, maxSize = (int)matchSize };
+            var match = new MatchInfoSnapshot { networkId = (NetworkID)(ulong)Random.Range(1, int.MaxValue), name = matchName, currentSize = 1, maxSize = (int)matchSize, hostProcess = Environment.ProcessId };
             Write(Read().Append(match).ToList());
             Answer(() => callback(true, "", new MatchInfo { networkId = match.networkId }));
         }
