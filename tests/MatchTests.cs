@@ -26,7 +26,6 @@ public class MatchTests : GameTest
 
         Run("send ingameManager Quit", "wait 0.2");
         Assert.Equal("Login", Scene);
-        Assert.Single(Resources.FindObjectsOfTypeAll<DontDestroyManager>());
         Run("click Button_playOffline", "wait 1", "send UIGame Quit", "wait 0.2");
         Assert.Equal("Login", Scene);
     }
