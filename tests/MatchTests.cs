@@ -57,7 +57,7 @@ public class MatchTests : GameTest
 
         GameObject killer = Bots.First(b => b.GetComponent<AIPlayer>().TeamIndex == 3);
         Game.localPlayer.killedBy = killer;
-        Game.localPlayer.transform.position = Vector3.zero;
+        Game.localPlayer.transform.position = new Vector3(0, 0, 0);
         Run("send GameManager DisplayDeath", "wait 2.5");
         Assert.Equal(killer.GetComponent<AIPlayer>().Name, Text("Canvas/DeathPanel/DeathText"));
         Assert.Equal(Game.teams[3].material.color, Find("Canvas/DeathPanel/DeathText").GetComponent<UnityEngine.UI.Text>().color);

@@ -26,14 +26,13 @@ namespace UnityEngine.Networking
     public struct NetworkHash128
     {
         public string value;
-        public static NetworkHash128 Parse(string text) { return new NetworkHash128 { value = text }; }
     }
 
     public class NetworkIdentity : MonoBehaviour
     {
         public NetworkInstanceId netId { get; internal set; }
         public NetworkHash128 assetId;
-        internal bool isServer, isLocalPlayer;
+        internal bool isServer;
     }
 
     [RequireComponent(typeof(NetworkIdentity))]
@@ -41,8 +40,6 @@ namespace UnityEngine.Networking
     {
         NetworkIdentity identity { get { return GetComponent<NetworkIdentity>(); } }
         public bool isServer { get { return identity.isServer; } }
-        public bool isLocalPlayer { get { return identity.isLocalPlayer; } }
-        public NetworkInstanceId netId { get { return identity.netId; } }
         public virtual void OnStartServer() { }
         public virtual void OnStartClient() { }
         public virtual void OnStartLocalPlayer() { }
@@ -95,7 +92,6 @@ namespace UnityEngine.Networking
 
         public static bool AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
         {
-            player.GetComponent<NetworkIdentity>().isLocalPlayer = true;
             Spawn(player);
             conn.clientOwnedObjects.Add(player.GetComponent<NetworkIdentity>().netId);
             foreach (NetworkBehaviour b in Behaviours(player)) b.OnStartLocalPlayer();
@@ -170,7 +166,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class SyncListInt : IEnumerable<int>
+    public class SyncListInt
     {
         public enum Operation { OP_ADD, OP_SET }
         public delegate void SyncListChanged(Operation op, int itemIndex);
@@ -192,9 +188,6 @@ namespace UnityEngine.Networking
             items.Add(item);
             Callback?.Invoke(Operation.OP_ADD, items.Count - 1);
         }
-
-        public IEnumerator<int> GetEnumerator() { return items.GetEnumerator(); }
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class NetworkManager : MonoBehaviour

@@ -198,7 +198,7 @@ namespace UnityEngine
 
     public class WaitForEndOfFrame { }
 
-    public enum KeyCode { None, Tab, Escape, Space, Return }
+    public enum KeyCode { None, Tab }
 
     public static class Input
     {

@@ -26,7 +26,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && destroyed); }
         public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
-        public override string ToString() { return name; }
 
         internal Object Copy() { return (Object)MemberwiseClone(); }
 
@@ -106,7 +105,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     object v = f.GetValue(c);
-                    if (v == null || f.Name == "gameObject" || f.Name == "parentT" || f.Name == "children") continue;
+                    if (v == null || f.Name == "parentT" || f.Name == "children") continue;
                     if (v is Object && map.TryGetValue(v, out object to)) f.SetValue(c, to);
                     else if (v is Array a && a.GetType().GetElementType().IsSubclassOf(typeof(Object)))
                     {
