@@ -13,11 +13,9 @@ namespace TanksMP
 	{
 		public static IStoreController controller;
 		static IExtensionProvider extensions;
-		static UnityIAPManager instance;
 
 		void Start()
 		{
-			instance = this;
 			ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
 
 			foreach (IAPProduct product in GetComponentsInChildren<IAPProduct>(true))
@@ -46,7 +44,7 @@ namespace TanksMP
 		{
 			string id = e.purchasedProduct.definition.id;
 
-			foreach (IAPProduct product in instance.GetComponentsInChildren<IAPProduct>(true))
+			foreach (IAPProduct product in GetComponentsInChildren<IAPProduct>(true))
 			{
 				if (product.id != id) continue;
 

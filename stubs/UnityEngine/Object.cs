@@ -63,6 +63,7 @@ namespace UnityEngine
             return (T)map[original];
         }
 
+        // the copy wakes once it stands at its position
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             bool building = Engine.building;
