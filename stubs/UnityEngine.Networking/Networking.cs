@@ -200,7 +200,6 @@ namespace UnityEngine.Networking
         public uint matchSize = 4;
         public NetworkMatch matchMaker;
         public MatchInfo matchInfo;
-        public bool isNetworkActive;
         NetworkConnection connection;
         bool hostStarting, connecting;
 
@@ -225,7 +224,7 @@ namespace UnityEngine.Networking
 
         public void StartHost()
         {
-            NetworkServer.active = isNetworkActive = hostStarting = true;
+            NetworkServer.active = hostStarting = true;
             connection = new NetworkConnection();
             NetworkServer.connections.Add(connection);
             SceneManager.LoadScene(onlineScene);
@@ -250,7 +249,7 @@ namespace UnityEngine.Networking
         public void StartClient(MatchInfo info)
         {
             matchInfo = info;
-            isNetworkActive = connecting = true;
+            connecting = true;
             connection = new NetworkConnection();
         }
 
@@ -295,7 +294,6 @@ namespace UnityEngine.Networking
 
         public void StopClient()
         {
-            isNetworkActive = false;
             matchInfo = null;
             connection = null;
             SceneManager.LoadScene(offlineScene);

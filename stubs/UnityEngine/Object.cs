@@ -55,25 +55,28 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject root = CopyTree(Owner(original), null, map);
-            root.name += "(Clone)";
-            foreach (Component c in map.Values.OfType<Component>().ToList()) Relink(c, map);
-            if (!Engine.building) Engine.Awaken(root);
-            return (T)map[original];
+            T copy = Clone(original);
+            if (!Engine.building) Engine.Awaken(Owner(copy));
+            return copy;
         }
 
         // the copy wakes once it stands at its position
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            bool building = Engine.building;
-            Engine.building = true;
-            T copy = Instantiate(original);
-            Engine.building = building;
+            T copy = Clone(original);
             Owner(copy).transform.position = position;
             Owner(copy).transform.rotation = rotation;
-            if (!building) Engine.Awaken(Owner(copy));
+            if (!Engine.building) Engine.Awaken(Owner(copy));
             return copy;
+        }
+
+        static T Clone<T>(T original) where T : Object
+        {
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            GameObject root = CopyTree(Owner(original), null, map);
+            root.name += "(Clone)";
+            foreach (Component c in map.Values.OfType<Component>().ToList()) Relink(c, map);
+            return (T)map[original];
         }
 
         static GameObject CopyTree(GameObject src, Transform parent, Dictionary<object, object> map)
