@@ -66,8 +66,14 @@ public static class Program
             case "show":
                 Show();
                 break;
+            case "find":
+                List<GameObject> found = Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.name == name && g.activeInHierarchy).ToList();
+                if (found.Count == 0) Console.WriteLine("No active object " + name);
+                foreach (GameObject g in found)
+                    Console.WriteLine(Path(g.transform) + string.Format(CultureInfo.InvariantCulture, " ({0:0.00}, {1:0.00}, {2:0.00})", g.transform.position.x, g.transform.position.y, g.transform.position.z));
+                break;
             default:
-                Console.WriteLine("Unknown command " + words[0] + "; commands: click, type, toggle, send, disable, key, wait, show, quit");
+                Console.WriteLine("Unknown command " + words[0] + "; commands: click, type, toggle, send, disable, key, wait, show, find, quit");
                 return true;
         }
         Engine.Frame();

@@ -90,6 +90,7 @@ public class MenuTests : GameTest
         Assert.Equal("Quick Match", Text("DialogManager/LoadBox/Title/Text"));
         Run("wait 0.5");
         Assert.Equal("Game", Scene);
+        Assert.Null(Dialog("LoadBox"));
         Assert.Single(File.ReadAllLines(Path.Combine(Application.persistentDataPath, "matches.txt")));
         Run("send UIGame Quit", "wait 0.2");
         Assert.Equal("Menu", Scene);
@@ -116,5 +117,6 @@ public class MenuTests : GameTest
         Assert.Equal("Menu", Scene);
         Run("click Play", "wait 0.3");
         Assert.Equal(2, output.ToString().Split("Connection to match 7 failed").Length - 1);
+        Assert.Null(Dialog("LoadBox"));
     }
 }

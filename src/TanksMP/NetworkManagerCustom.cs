@@ -42,6 +42,7 @@ namespace TanksMP
 
 		public override void OnClientConnect(NetworkConnection conn)
 		{
+			DialogManager.GetInstance().Hide();
 			JoinMessage message = new JoinMessage();
 			message.prefabId = (short)accountManager.logged_player.player_tank;
 			message.playerName = accountManager.logged_player.player_name;
@@ -49,6 +50,12 @@ namespace TanksMP
 			message.player_rank = accountManager.logged_player.m_playerLevel;
 
 			ClientScene.AddPlayer(conn, 0, message);
+		}
+
+		public override void OnClientDisconnect(NetworkConnection conn)
+		{
+			DialogManager.GetInstance().Hide();
+			base.OnClientDisconnect(conn);
 		}
 
 		public override void OnServerAddPlayer(NetworkConnection conn, short playerControllerId, NetworkReader extraMessageReader)

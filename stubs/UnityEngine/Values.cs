@@ -107,7 +107,7 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         string playing;
-        public bool Play(string animation) { playing = animation; return true; }
+        public bool Play(string animation) { playing = animation; Debug.Log("Animation " + animation + " on " + gameObject.name); return true; }
         public bool IsPlaying(string name) { return playing == name; }
     }
 
