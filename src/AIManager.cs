@@ -74,7 +74,9 @@ public class AIManager : NetworkBehaviour
         foreach (GameObject item in Bots)
 		{
             Destroy(item.gameObject);
+            targetList.Remove(item);
         }
+        Bots.Clear();
 
     }
 

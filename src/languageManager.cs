@@ -4,7 +4,7 @@ using SmartLocalization;
 public class languageManager : MonoBehaviour
 {
     // Use this for initialization
-    void Start()
+    void Awake()
     {
         // Always starts in English; langChanger may switch it afterwards.
         LanguageManager.Instance.ChangeLanguage("en");

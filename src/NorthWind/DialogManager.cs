@@ -18,7 +18,7 @@ namespace NorthWind{
         /// copy destroys its own object.
         /// </summary>
         void Start () {
-            if (FindObjectOfType<DialogManager>() != this)
+            if (DM != null)
             {
                 Destroy(gameObject);
             }

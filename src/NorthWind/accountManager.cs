@@ -18,7 +18,7 @@ namespace NorthWind
             // Only the first accountManager found survives; a copy loaded with the Login scene
             // again destroys itself before it registers a second session poll or second button
             // listeners.
-            if(FindObjectOfType<accountManager>() != this) { Destroy(gameObject); return; }
+            if(am != null) { Destroy(gameObject); return; }
 
             // Polls once a second, starting after one second. CheckLoggedIn is an iterator, so
             // InvokeRepeating only runs its body if Unity treats the returned enumerator as a

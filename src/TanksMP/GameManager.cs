@@ -30,6 +30,7 @@ namespace TanksMP
 
 		[SyncVar]
 		public int maxScore = 30; //victory condition (one team reaches maxScore)
+		[SyncVar]
 		public int respawnTime = 5; //seconds until respawn
 
 		public UIGame ui; 
