@@ -57,7 +57,7 @@ public class AIManager : NetworkBehaviour
 
 	public void SpawnBot(string name, int teami)
 	{
-		GameObject gObj = (GameObject)Instantiate(BotPrefab, GameObject.Find("BotSpawn"+teami).transform.position, Quaternion.identity);
+		GameObject gObj = Instantiate(BotPrefab, GameObject.Find("BotSpawn"+teami).transform.position, Quaternion.identity);
 		gObj.GetComponent<AIPlayer>().Name = name;
 		gObj.GetComponent<AIPlayer>().TeamIndex = teami;
 			

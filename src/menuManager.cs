@@ -103,7 +103,7 @@ public partial class menuManager : MonoBehaviour
 
             foreach (MatchInfoSnapshot match in matchList)
             {
-                GameObject g = Instantiate(joinGamePrefab) as GameObject;
+                GameObject g = Instantiate(joinGamePrefab);
                 g.transform.SetParent(ServerListContent.transform, false);
 
                 // setup scroll height
