@@ -9,10 +9,9 @@ public class localText : MonoBehaviour
     void Start()
     {
         // Change text if local change
-        LanguageManager lM = LanguageManager.Instance;
         // Subscribing keeps the label current when the language changes; OnDestroy unsubscribes so
         // the manager does not call a destroyed label.
-        lM.OnChangeLanguage += OnChangeLanguage;
+        LanguageManager.Instance.OnChangeLanguage += OnChangeLanguage;
 
         this.GetComponent<UnityEngine.UI.Text>().text = LanguageManager.Instance.GetTextValue(langKey);
     }
