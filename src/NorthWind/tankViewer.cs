@@ -52,20 +52,20 @@ namespace NorthWind
 
             public void ChangeTexture(int id)
             {
-                var tankMaterials = new List<Renderer> ();
+                var tankRenderers = new List<Renderer> ();
                 // Each tank model needs these four child paths under TankRenderers.
-                tankMaterials.Add(tankModels[currentTank].transform.Find("TankRenderers/TankChassis").GetComponent<Renderer>());
-                tankMaterials.Add(tankModels[currentTank].transform.Find("TankRenderers/TankTracksLeft").GetComponent<Renderer>());
-                tankMaterials.Add(tankModels[currentTank].transform.Find("TankRenderers/TankTracksRight").GetComponent<Renderer>());
-                tankMaterials.Add(tankModels[currentTank].transform.Find("TankRenderers/TankTurret").GetComponent<Renderer>());
+                tankRenderers.Add(tankModels[currentTank].transform.Find("TankRenderers/TankChassis").GetComponent<Renderer>());
+                tankRenderers.Add(tankModels[currentTank].transform.Find("TankRenderers/TankTracksLeft").GetComponent<Renderer>());
+                tankRenderers.Add(tankModels[currentTank].transform.Find("TankRenderers/TankTracksRight").GetComponent<Renderer>());
+                tankRenderers.Add(tankModels[currentTank].transform.Find("TankRenderers/TankTurret").GetComponent<Renderer>());
 
                 // A new material copied from the chassis is shared by all four parts, so tracks
                 // and turret end up with the chassis material plus camouflage.
-                var tankMain = new Material(tankMaterials[0].material);
+                var tankMain = new Material(tankRenderers[0].material);
                 // The texture comes from the account's stored tank_tex, not from the id argument.
                 tankMain.SetTexture("_DetailAlbedoMap", tankManager.GetInstance().GetTextureByID(accountManager.logged_player.tank_tex));
 
-                foreach (Renderer model in tankMaterials)
+                foreach (Renderer model in tankRenderers)
                 {
                     model.GetComponent<Renderer>().material = tankMain;
                     // Turning on this keyword makes the shader apply the detail albedo map.
